@@ -133,20 +133,13 @@ namespace PlanetBookmarks.Example
             StarData star = GameMain.localStar;
             o.WriteLine("player: " + (here != null ? "on " + here.displayName : star != null ? "in space at " + star.displayName : "in deep space")
                 + (VFInput.inputing ? " (typing)" : ""));
-            PlanetData guide = Astro(GameMain.mainPlayer.navigation.indicatorAstroId);
+            // A planet's astro id is its id in the example's galaxies.
+            PlanetData guide = GameMain.galaxy.PlanetById(GameMain.mainPlayer.navigation.indicatorAstroId);
             o.WriteLine("guide: " + (guide != null ? guide.displayName : "none"));
             StarmapCameraController cam = ui.starmap.screenCameraController;
             o.WriteLine("star map: " + (!ui.starmap.active ? "closed" : "open, viewing "
                 + (cam.viewPlanet != null ? cam.viewPlanet.displayName + " from " + cam.viewDistance : "the galaxy")));
             foreach (Transform c in Canvases()) Print(o, c, 0);
-        }
-
-        private static PlanetData Astro(int astroId)
-        {
-            foreach (StarData s in GameMain.galaxy.stars)
-                foreach (PlanetData p in s.planets)
-                    if (p.astroId == astroId) return p;
-            return null;
         }
 
         // One line a visible object: its name, its text, the colour of bars and glows, and where

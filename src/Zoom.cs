@@ -8,7 +8,7 @@ namespace PlanetBookmarks
         public static void Request(PlanetData p)
         {
             UIGame g = UIRoot.instance != null ? UIRoot.instance.uiGame : null;
-            if (p == null || g == null || g.starmap == null) return;
+            if (g == null || g.starmap == null) return;
             pending = p;
             if (!g.starmap.active) g.OpenStarmap();
         }
