@@ -109,8 +109,11 @@ namespace PlanetBookmarks.Example
             else n = 1;
             foreach (Transform c in Canvases())
                 foreach (Transform t in c.GetComponentsInChildren<Transform>(false))
-                    if ((Same(t.gameObject.name, target) || Same(Label(t.gameObject), target))
-                        && owner(t.gameObject) != null && counted.Add(owner(t.gameObject)) && --n == 0) return t.gameObject;
+                {
+                    if (!Same(t.gameObject.name, target) && !Same(Label(t.gameObject), target)) continue;
+                    GameObject o = owner(t.gameObject);
+                    if (o != null && counted.Add(o) && --n == 0) return t.gameObject;
+                }
             throw new ArgumentException("nothing on the screen called \"" + target + "\"");
         }
 

@@ -133,10 +133,8 @@ namespace BepInEx.Configuration
         {
             this.file = file;
             Section = section; Key = key; Description = description;
-            DefaultValue = value = defaultValue;
+            value = defaultValue;
         }
-
-        public T DefaultValue { get; private set; }
 
         public T Value
         {

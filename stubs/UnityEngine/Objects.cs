@@ -183,15 +183,13 @@ namespace UnityEngine
     // The host's frame step, the part of the engine's player loop that the plug-in meets.
     public static class Frame
     {
-        private static readonly Dictionary<Type, MethodInfo> updates = new Dictionary<Type, MethodInfo>();
+        private static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 
         public static void Step(float deltaTime)
         {
             Time.unscaledDeltaTime = deltaTime;
             Time.unscaledTime += deltaTime;
-            List<MonoBehaviour> live = new List<MonoBehaviour>();
-            foreach (Transform t in Transform.Roots.ToArray()) live.AddRange(t.GetComponentsInChildren<MonoBehaviour>(false));
-            foreach (MonoBehaviour b in live)
+            foreach (MonoBehaviour b in Object.FindObjectsOfType<MonoBehaviour>())
                 if (b.enabled && b.gameObject.activeInHierarchy) Call(b, "Update");
             Input.EndFrame();
         }
@@ -199,12 +197,9 @@ namespace UnityEngine
         internal static void Call(Component c, string method)
         {
             MethodInfo m;
-            Type type = c.GetType();
-            if (method != "Update" || !updates.TryGetValue(type, out m))
-            {
-                m = type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                if (method == "Update") updates[type] = m;
-            }
+            KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(c.GetType(), method);
+            if (!methods.TryGetValue(key, out m))
+                methods[key] = m = key.Key.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             if (m == null) return;
             // An exception in a behaviour is logged and the frame goes on, as in the engine.
             try { m.Invoke(c, null); }

@@ -85,8 +85,6 @@ namespace UnityEngine.UI
         private string value = "";
         private bool focused;
 
-        public bool isFocused { get { return focused; } }
-
         public string text
         {
             get { return value; }
