@@ -166,7 +166,7 @@ namespace PlanetBookmarks.Example
         {
             if (c.a < 0.01f) return "clear";
             string[] names = { "orange", "blue", "grey", "red", "white" };
-            Color[] colors = { new Color(1f, 0.62f, 0.22f), new Color(0.45f, 0.78f, 1f), new Color(0.58f, 0.7f, 0.8f), new Color(1f, 0.38f, 0.32f), Color.white };
+            Color[] colors = { Kit.Orange, Kit.Blue, Kit.TextSub, Kit.Red, Color.white };
             int best = 0;
             for (int i = 1; i < colors.Length; i++) if (Distance(colors[i], c) < Distance(colors[best], c)) best = i;
             return names[best] + (c.a < 0.99f ? " " + c.a.ToString("0.00") : "");

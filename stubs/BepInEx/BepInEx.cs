@@ -144,7 +144,7 @@ namespace BepInEx.Configuration
 
         internal override string Write()
         {
-            return value is KeyboardShortcut ? value.ToString() : Convert.ToString(value, CultureInfo.InvariantCulture);
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         internal override void Read(string text)

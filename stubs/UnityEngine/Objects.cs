@@ -66,11 +66,7 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponent<T>()
-        {
-            foreach (Component c in components) if (c is T) return (T)(object)c;
-            return default(T);
-        }
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
