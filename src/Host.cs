@@ -137,7 +137,7 @@ namespace PlanetBookmarks
             icon.preserveAspect = true;
             Kit.Stretch(icon.rectTransform, 0f, 0f, 0f, 0f);
 
-            Image tipBg = Kit.RoundBox("tip", button, new Color(0.03f, 0.06f, 0.095f, 0.95f));
+            Image tipBg = Kit.RoundBox("tip", button, Kit.PanelBg);
             Kit.Frame(tipBg.transform, Kit.FrameCol);
             RectTransform tr = tipBg.rectTransform;
             tr.anchorMin = tr.anchorMax = new Vector2(0.5f, 1f);

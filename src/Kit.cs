@@ -120,7 +120,7 @@ namespace PlanetBookmarks
                     float plateR = Clamp01(31f * s - r + 0.5f);
                     c = Over(c, new Color(0.035f, 0.070f, 0.110f, 0.92f * plateR));
                     float ringA = Clamp01(1.4f * s - Mathf.Abs(r - 29.5f * s) + 0.5f);
-                    c = Over(c, new Color(0.45f, 0.78f, 1.00f, ringA));
+                    c = Over(c, new Color(Blue.r, Blue.g, Blue.b, ringA));
                     // planet body
                     float gx = px0 + 2f * s, gy = py0 + 2f * s;
                     float gr = Mathf.Sqrt(gx * gx + gy * gy);
@@ -138,7 +138,7 @@ namespace PlanetBookmarks
                     // half is drawn before the planet and gets covered by it; the other half is
                     // drawn after it.
                     bool front = ly > 0f;
-                    if (ly > 0f) c = Over(c, new Color(1f, 0.62f, 0.22f, orbA));   // behind: above the planet
+                    if (ly > 0f) c = Over(c, new Color(Orange.r, Orange.g, Orange.b, orbA));   // behind: above the planet
 
                     if (gl > 0f) {
                         float shade = Clamp01(0.55f + (-gx + gy) / (22f * s));      // lit from top-left
@@ -146,7 +146,7 @@ namespace PlanetBookmarks
                         p.a = gl;
                         c = Over(c, p);
                     }
-                    if (!front) c = Over(c, new Color(1f, 0.62f, 0.22f, orbA));     // in front: below the planet
+                    if (!front) c = Over(c, new Color(Orange.r, Orange.g, Orange.b, orbA));     // in front: below the planet
 
                     float pinDist = Mathf.Sqrt(dx * dx + dy * dy);
                     // The pin is a disc of radius 4.2 joined to a point below it. The point's
@@ -155,7 +155,7 @@ namespace PlanetBookmarks
                     // bottom, so a negative dy is lower on screen.
                     float pin = Mathf.Max(Clamp01(4.2f * s - pinDist + 0.5f),
                                           (dy < 0f && dy > -8f * s) ? Clamp01((dy + 8f * s) * 0.55f - Mathf.Abs(dx) + 0.5f) : 0f);
-                    c = Over(c, new Color(1f, 0.62f, 0.22f, pin));
+                    c = Over(c, new Color(Orange.r, Orange.g, Orange.b, pin));
                     // This dark dot of radius 1.6, in the plate color, punches a hole into the pin
                     // head.
                     float dot = Clamp01(1.6f * s - Mathf.Sqrt(dx * dx + dy * dy) + 0.5f);
@@ -319,7 +319,7 @@ namespace PlanetBookmarks
             f.lineType = InputField.LineType.SingleLine;
             f.caretColor = Blue;
             f.customCaretColor = true;
-            f.selectionColor = new Color(0.45f, 0.78f, 1f, 0.35f);
+            f.selectionColor = new Color(Blue.r, Blue.g, Blue.b, 0.35f);
             f.navigation = new Navigation { mode = Navigation.Mode.None };
             ColorBlock cb = f.colors;
             cb.normalColor = Color.white; cb.highlightedColor = new Color(1.25f, 1.25f, 1.25f, 1f);
@@ -358,7 +358,7 @@ namespace PlanetBookmarks
             bt.anchorMin = new Vector2(1f, 0f); bt.anchorMax = new Vector2(1f, 1f); bt.pivot = new Vector2(1f, 0.5f);
             // A height of -8 trims the bar by 4 units at both the top and the bottom.
             bt.sizeDelta = new Vector2(6f, -8f); bt.anchoredPosition = new Vector2(-3f, 0f);
-            Image handle = RoundBox("handle", bar.transform, new Color(0.45f, 0.78f, 1f, 0.55f));
+            Image handle = RoundBox("handle", bar.transform, new Color(Blue.r, Blue.g, Blue.b, 0.55f));
             handle.raycastTarget = true;
             Stretch(handle.rectTransform);
             Scrollbar sb = bar.gameObject.AddComponent<Scrollbar>();
