@@ -86,8 +86,8 @@ namespace PlanetBookmarks
                 for (int x = 0; x < size; x++) {
                     float qx = Mathf.Abs(x + 0.5f - c) - (c - radius);
                     float qy = Mathf.Abs(y + 0.5f - c) - (c - radius);
-                    float outside = Mathf.Max(qx, 0f), outsideY = Mathf.Max(qy, 0f);
-                    float d = Mathf.Sqrt(outside * outside + outsideY * outsideY) + Mathf.Min(Mathf.Max(qx, qy), 0f) - radius;
+                    float outsideX = Mathf.Max(qx, 0f), outsideY = Mathf.Max(qy, 0f);
+                    float d = Mathf.Sqrt(outsideX * outsideX + outsideY * outsideY) + Mathf.Min(Mathf.Max(qx, qy), 0f) - radius;
                     float a = Clamp01(0.5f - d);
                     if (border > 0f) a *= Clamp01(d + border + 0.5f);
                     px[y * size + x] = new Color32(255, 255, 255, (byte)(a * 255f));
@@ -137,8 +137,8 @@ namespace PlanetBookmarks
                     // The sign of ly in the rotated frame splits the orbit into two halves. One
                     // half is drawn before the planet and gets covered by it; the other half is
                     // drawn after it.
-                    bool front = ly > 0f;
-                    if (ly > 0f) c = Over(c, new Color(Orange.r, Orange.g, Orange.b, orbA));   // behind: above the planet
+                    bool behind = ly > 0f;
+                    if (behind) c = Over(c, new Color(Orange.r, Orange.g, Orange.b, orbA));   // behind: above the planet
 
                     if (gl > 0f) {
                         float shade = Clamp01(0.55f + (-gx + gy) / (22f * s));      // lit from top-left
@@ -146,7 +146,7 @@ namespace PlanetBookmarks
                         p.a = gl;
                         c = Over(c, p);
                     }
-                    if (!front) c = Over(c, new Color(Orange.r, Orange.g, Orange.b, orbA));     // in front: below the planet
+                    if (!behind) c = Over(c, new Color(Orange.r, Orange.g, Orange.b, orbA));     // in front: below the planet
 
                     float pinDist = Mathf.Sqrt(dx * dx + dy * dy);
                     // The pin is a disc of radius 4.2 joined to a point below it. The point's
@@ -158,7 +158,7 @@ namespace PlanetBookmarks
                     c = Over(c, new Color(Orange.r, Orange.g, Orange.b, pin));
                     // This dark dot of radius 1.6, in the plate color, punches a hole into the pin
                     // head.
-                    float dot = Clamp01(1.6f * s - Mathf.Sqrt(dx * dx + dy * dy) + 0.5f);
+                    float dot = Clamp01(1.6f * s - pinDist + 0.5f);
                     c = Over(c, new Color(0.035f, 0.070f, 0.110f, dot));
 
                     // Everything outside the plate disc, about radius 31, is forced fully
