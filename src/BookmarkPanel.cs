@@ -593,8 +593,7 @@ namespace PlanetBookmarks
             // The 118 right margin leaves room for the type label.
             Kit.Stretch(nameText.rectTransform, 12f, 0f, 118f, 0f);
 
-            string right = SafeType(p);
-            Kit.Stretch(Kit.Label("type", bg.transform, right, 11, TextAnchor.MiddleRight, Kit.TextSub, false).rectTransform, 0f, 0f, 8f, 0f);
+            Kit.Stretch(Kit.Label("type", bg.transform, SafeType(p), 11, TextAnchor.MiddleRight, Kit.TextSub, false).rectTransform, 0f, 0f, 8f, 0f);
 
             return row;
         }

@@ -34,8 +34,7 @@ namespace PlanetBookmarks
             if (failed) return;
             try
             {
-                bool show = ShouldShow();
-                if (!show)
+                if (!ShouldShow())
                 {
                     // Selection is cleared before hiding so the EventSystem is not left pointing
                     // at an inactive control.
@@ -157,11 +156,10 @@ namespace PlanetBookmarks
             fb.Tip = tipBg.gameObject;
             fb.Target = button;
 
-            Vector2 canvasSize = CanvasSize();
             float x = PlanetBookmarksPlugin.ButtonX.Value, y = PlanetBookmarksPlugin.ButtonY.Value;
             // A negative saved coordinate means unset. On a 720-unit-tall canvas the default is
             // (42, 446.4).
-            if (x < 0f || y < 0f) { x = 42f; y = canvasSize.y * 0.62f; } // no saved position yet
+            if (x < 0f || y < 0f) { x = 42f; y = CanvasSize().y * 0.62f; } // no saved position yet
             button.anchoredPosition = new Vector2(x, y);
             // A saved position from a larger screen or scale is pulled back into view.
             ClampToScreen(button);

@@ -41,8 +41,7 @@ namespace PlanetBookmarks
             try {
                 UIRoot root = UIRoot.instance;
                 if (root == null || root.uiGame == null) return null;
-                Text[] texts = root.uiGame.GetComponentsInChildren<Text>(true);
-                foreach (Text t in texts) {
+                foreach (Text t in root.uiGame.GetComponentsInChildren<Text>(true)) {
                     // Arial fonts are skipped because BodyFont already falls back to Arial, and
                     // the title should get a font of its own.
                     if (t != null && t.font != null && !t.font.name.StartsWith("Arial", StringComparison.OrdinalIgnoreCase)) return t.font;
@@ -296,8 +295,7 @@ namespace PlanetBookmarks
 
         public static Button Btn(string name, Transform parent, string text, int size, Color accent)
         {
-            Text dummy;
-            return Btn(name, parent, text, size, accent, out dummy);
+            return Btn(name, parent, text, size, accent, out _);
         }
 
         public static InputField Field(string name, Transform parent, string placeholder, int limit)
