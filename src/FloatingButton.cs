@@ -1,5 +1,4 @@
 using System;
-using BepInEx.Logging;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
