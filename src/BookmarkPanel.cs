@@ -408,7 +408,6 @@ namespace PlanetBookmarks
             // Point the player's direction indicator at this planet.
             // Clicking the planet already guided switches it off again.
             PlayerNavigation nav = pl.navigation;
-            // Clicking the planet that is already guided clears the guide to 0.
             if (nav.indicatorAstroId == p.astroId)
             {
                 nav.indicatorAstroId = 0;
@@ -670,7 +669,6 @@ namespace PlanetBookmarks
                 return;
             }
 
-            // Blank name just keeps the planet's own name.
             string name = Store.Clean(nameField.text);
             // A name that is blank after cleaning falls back to the planet's game name.
             if (name.Length == 0) name = p.displayName;
