@@ -9,7 +9,7 @@ namespace PlanetBookmarks
     //
     // Parts, top to bottom:
     //   1. SAVED        - click a bookmark to guide to it, EDIT, DEL
-    //   2. ADD / RENAME - pick any planet by name, then SAVE WITH NAME
+    //   2. ADD / RENAME - pick any planet by name, then SAVE
     //   3. the name field sits below the picker list
     internal class BookmarkPanel
     {
